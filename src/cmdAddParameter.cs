@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
@@ -15,8 +16,22 @@ namespace Vidu5
     /// <summary>
     /// Adds a text shared parameter for one category and binds it to that category's instances.
     /// </summary>
-    class cmdAddParameter
+    [Transaction(TransactionMode.Manual)]
+    public class cmdAddParameter : IExternalCommand
     {
+        /// <summary>
+        /// Runs CTcmdAddParameter once for each distinct category among the selected elements.
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            UIApplication uiapp = commandData.Application;
+            Document doc = uiapp.ActiveUIDocument.Document;
+            foreach (int cat in uiapp.ActiveUIDocument.Selection.GetElementIds().Select(id => doc.GetElement(id).Category.Id.IntegerValue).Distinct())
+            {
+                CTcmdAddParameter(uiapp, (BuiltInCategory)cat);
+            }
+            return Result.Succeeded;
+        }
         /// <summary>
         /// Returns in ddan the folder part of a backslash path, keeping the trailing backslash:
         /// "A\B\model.rvt" gives "A\B\". A path without a backslash, such as the empty PathName of

@@ -17,8 +17,16 @@ using Autodesk.Revit.UI.Selection;                // Import class dùng để th
 
 namespace Vidu5
 {
-    class cmdTagDoiTuong
+    [Transaction(TransactionMode.Manual)]
+    public class cmdTagDoiTuong : IExternalCommand
     {
+        // Ghi chú dầm, cột và vách trên mặt bằng kết cấu hiện tại.
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            TagCauKien(commandData.Application.ActiveUIDocument, true, true, true);
+            return Result.Succeeded;
+        }
+
         #region Declaration
         // Các kiểu tag đàm
         public static List<FamilySymbolWrapper> m_categoryTagTypesBeam = new List<FamilySymbolWrapper>();
