@@ -1926,13 +1926,13 @@ namespace Vidu5
                 {
                     if (chieuCaoDamMax == -1)
                     {
-                        chieuCaoDamMax = eleType.LookupParameter("h").AsDouble();
+                        chieuCaoDamMax = Util.FootToMm(eleType.LookupParameter("h").AsDouble());
                     }
                     else
                     {
-                        if (chieuCaoDamMax < (eleType.LookupParameter("h").AsDouble()))
+                        if (chieuCaoDamMax < Util.FootToMm(eleType.LookupParameter("h").AsDouble()))
                         {
-                            chieuCaoDamMax = eleType.LookupParameter("h").AsDouble();
+                            chieuCaoDamMax = Util.FootToMm(eleType.LookupParameter("h").AsDouble());
                         }
                     }
                 }
@@ -1994,9 +1994,10 @@ namespace Vidu5
                 GanLopBaoVe(doc, ptcot, "LopBVthepCot");
                 t.Commit();
             }
-            // Left outside any transaction because BoTriThepCotPhuongB opens one per bar, and
-            // Revit will not start a transaction while another is open.
+            // Left outside any transaction because BoTriThepCotPhuongB and BoTriThepCotPhuongH open
+            // one per bar, and Revit will not start a transaction while another is open.
             BoTriThepCotPhuongB(doc, ptcot, origin, bcot, hcot, lopbv, Lcot, cdainoi, tsvecot, ptcotPhiaTren, ref ThongSoKhoangCach);
+            BoTriThepCotPhuongH(doc, ptcot, origin, bcot, hcot, lopbv, Lcot, cdainoi, tsvecot, ptcotPhiaTren, ref ThongSoKhoangCach);
             using (Transaction t = new Transaction(doc))
             {
             t.Start("ve thep cot");
