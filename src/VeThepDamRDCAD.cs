@@ -1087,12 +1087,12 @@ namespace Vidu5
                         // + half a bar from the side face.
                         toaDo.toadoX = chieuDayBV + dkDai + dk / 2;
                         toaDo.toadoY = toaDoY;
-                        toaDo.KCbotri = dam.BeRong - 2 * chieuDayBV - 2 * dkDai - dkDai;
+                        toaDo.KCbotri = dam.BeRong - 2 * chieuDayBV - 2 * dkDai - dk;
                     }
                     if (toaDo.ThongSoThep.Position == 2)
                     {
                         int soThanh = 0;
-                        double diemXet = toaDo.XCoordinates[1] + (toaDo.XCoordinates[1] + toaDo.XCoordinates[2]) / 2;
+                        double diemXet = (toaDo.XCoordinates[1] + toaDo.XCoordinates[2]) / 2;
                         foreach (ThongSoToaDoThepChuPhang thanh in dsThanh)
                         {
                             if (thanh.XCoordinates[1] < diemXet && diemXet < thanh.XCoordinates[2])
