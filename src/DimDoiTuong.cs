@@ -42,8 +42,8 @@ namespace Vidu5
 
             create_Dimensions(doc, p1,p2, lines, TenKieuChu);
 
-            // The result dialog.
-            TaskDialog.Show("Tổng số lượng", "Binh");
+            // The result dialog: how many picked references the new dimension holds.
+            TaskDialog.Show("Tổng số lượng", refElements.Count.ToString());
         }
         /// <summary>
         /// Dimensions the grids in the active view. For each direction it makes an overall
