@@ -1337,7 +1337,7 @@ namespace Vidu5
         }
         /// <summary>
         /// Places main bars on row 1 and row SoLopThepH only, and only when there are at least two
-        /// bar columns. TH3 (with crank) is used when a column exists above, TH1 otherwise.
+        /// bar columns. TH3 (with crank) is used when the bar cranks into the column above, TH1 otherwise.
         /// </summary>
         static public void BoTriThepCotPhuongB(Document doc, FamilyInstance ptcot, XYZ origin, double bcot, double hcot, double lopbv, double Lcot,double cdainoi, ThongSoDauVaoVeCot tsvecot, FamilyInstance ptcotPhiaTren, ref ThongSoKCCacCanh ThongSoKhoangCach)
         {
@@ -1382,7 +1382,7 @@ namespace Vidu5
                         }
                         XacDinhToaDoThanhThep(doc,ptcot, origin,bcot,hcot,lopbv,Lcot,cdainoi,tsvecot,dsthepChub,SHthanh, htangtren, ptcotPhiaTren, ref ThongSoKhoangCach,ref tddiem1, ref tddiem2 ,ref tddiem3,ref tddiem4);
                         string TruongHopThep = "TH1";
-                        if (ptcotPhiaTren!= null)
+                        if (ptcotPhiaTren!= null && !tddiem3.IsAlmostEqualTo(tddiem2))
                         {
                             TruongHopThep = "TH3";
                         }
@@ -1452,7 +1452,7 @@ namespace Vidu5
                         }
                         XacDinhToaDoThanhThep(doc, ptcot, origin, bcot, hcot, lopbv, Lcot, cdainoi, tsvecot, dsthepChuh, SHthanh, htangtren, ptcotPhiaTren, ref ThongSoKhoangCach,ref tddiem1,ref tddiem2,ref tddiem3,ref tddiem4);
                         string TruongHopThep = "TH1";
-                        if (ptcotPhiaTren != null)
+                        if (ptcotPhiaTren != null && !tddiem3.IsAlmostEqualTo(tddiem2))
                         {
                             TruongHopThep = "TH3";
                         }

@@ -21,6 +21,7 @@ namespace Autodesk.Revit.DB
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static XYZ operator *(XYZ a, double k) => new XYZ(a.X * k, a.Y * k, a.Z * k);
         public static XYZ operator /(XYZ a, double k) => new XYZ(a.X / k, a.Y / k, a.Z / k);
+        public bool IsAlmostEqualTo(XYZ o) => (this - o).Length < 1e-9;
         internal double Dot(XYZ o) => X * o.X + Y * o.Y + Z * o.Z;
         internal double Length => Math.Sqrt(Dot(this));
         /// <summary>The point in millimetres, as the journal writes it: (x, y, z).</summary>

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 using RevitHost;
 using Xunit;
 using static Vidu5.VeThepCotRDCAD;
@@ -84,6 +86,19 @@ namespace Vidu5.Tests
                     (c.mode, c.barNumber, c.above != null, Round(p1.X), Round(p1.Y), Round(p1.Z), Round(p2.Z)));
                 Assert.Same(p2, p4);
             }
+        }
+
+        [Fact]
+        public void BarsThatDoNotCrankAreDrawnStraightUnderTheColumnAbove()
+        {
+            File.WriteAllText(ColumnFile, Example("COT.RDF").Replace("KieuNoiThep=1", "KieuNoiThep=2"));
+            var uiapp = ModelFile.Read(Frame + "select name=C1");
+            Run(uiapp, new DrawColumnRebarCommand());
+
+            // Mode 2: bars numbered like the row-1 corner bar run from the base to the lap above the top,
+            // the others (the inner row too) one lap higher.
+            Assert.Equal(new[] { "0-4200", "600-4800", "0-4200", "600-4800", "600-4800", "600-4800" },
+                Rebars(uiapp, "C1", RebarStyle.Standard).Select(r => $"{Mm(r.Curves.Single().GetEndPoint(0).Z)}-{Mm(r.Curves.Single().GetEndPoint(1).Z)}"));
         }
 
         [Fact]
