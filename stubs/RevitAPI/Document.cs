@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         OST_Walls = -2000100, OST_StructuralColumns = -2000101, OST_StructuralFraming = -2000102,
-        OST_WallTags = -2000103, OST_StructuralColumnTags = -2000104, OST_StructuralFramingTags = -2000105,
+        OST_WallTags = -2000103, OST_StructuralColumnTags = -2000104, OST_StructuralFramingTags = -2000105, OST_Grids = -2000220,
     }
     public enum BuiltInParameter { INVALID = -1, FAMILY_BASE_LEVEL_PARAM = -1001, FAMILY_TOP_LEVEL_PARAM = -1002 }
     public enum BuiltInParameterGroup { PG_TEXT }
@@ -88,6 +88,7 @@ namespace Autodesk.Revit.DB
             new Category("Wall Tags", BuiltInCategory.OST_WallTags),
             new Category("Structural Column Tags", BuiltInCategory.OST_StructuralColumnTags),
             new Category("Structural Framing Tags", BuiltInCategory.OST_StructuralFramingTags),
+            new Category("Grids", BuiltInCategory.OST_Grids),
         };
         public Category get_Item(BuiltInCategory category) => items.FirstOrDefault(c => c.Id.IntegerValue == (int)category);
         public Category get_Item(string name) => items.FirstOrDefault(c => c.Name == name);

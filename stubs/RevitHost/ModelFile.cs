@@ -46,7 +46,11 @@ namespace RevitHost
                         e = new Level { Elevation = item.Length("elevation") };
                         break;
                     case "grid":
-                        e = new Grid { Curve = Line.CreateBound(item.Point("x1", "y1", 0), item.Point("x2", "y2", 0)) };
+                        e = new Grid
+                        {
+                            Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Grids),
+                            Curve = Line.CreateBound(item.Point("x1", "y1", 0), item.Point("x2", "y2", 0)),
+                        };
                         break;
                     case "column":
                     {

@@ -76,12 +76,15 @@ tagtype name=TW category=""Wall Tags""");
         [Fact]
         public void AddsTheComponentNameParameterForEachSelectedCategory()
         {
-            var uiapp = ModelFile.Read(Frame + "wall name=W1 x1=0 y1=6000 x2=6000 y2=6000\nselect name=C1\nselect name=C2\nselect name=B1\nselect name=W1");
+            var uiapp = ModelFile.Read(Frame + "wall name=W1 x1=0 y1=6000 x2=6000 y2=6000\ngrid name=A x1=0 y1=-1000 x2=0 y2=7000\n"
+                + "select name=C1\nselect name=C2\nselect name=B1\nselect name=W1\nselect name=A");
             Run(uiapp, new cmdAddParameter());
 
             var bindings = uiapp.ActiveUIDocument.Document.ParameterBindings.Items;
-            Assert.Equal(new[] { "TenCkCot", "TenCkDam", "TenCkWall" }, bindings.Keys);
+            Assert.Equal(new[] { "TenCkCot", "TenCkDam", "TenCkWall", "TenCkNoName" }, bindings.Keys);
             Assert.Equal("Walls", ((InstanceBinding)bindings["TenCkWall"]).Categories.Items.Single().Name);
+            Assert.Equal("Grids", ((InstanceBinding)bindings["TenCkNoName"]).Categories.Items.Single().Name);
+            Assert.Contains("PARAM\tTenDanhSoRD\tTenCkNoName\tText", System.IO.File.ReadAllLines("SharedParameterRD.txt"));
             Assert.Equal(new[] { "GROUP\tTenDanhSoRD", "PARAM\tTenDanhSoRD\tTenCkCot\tText" },
                 System.IO.File.ReadAllLines("SharedParameterRD.txt").Take(2));
         }
