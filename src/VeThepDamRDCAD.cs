@@ -58,12 +58,13 @@ namespace Vidu5
 
         public static int[] dkthep = new int[] { 6, 8, 10, 12, 14, 16, 18, 20, 22, 25, 28, 32, 36, 40 };
         /// <summary>
-        /// Adds one bar type for each of the 14 diameters in dkthep. Each bend and hook diameter is
-        /// 5 times the bar diameter; example: 20 mm gives 100 mm.
+        /// Adds one bar type for each of the 14 diameters in dkthep that has none yet. Each bend and
+        /// hook diameter is 5 times the bar diameter; example: 20 mm gives 100 mm.
         /// </summary>
         public static void CreateRebarBarTypes(Document doc)
         {
             RebarBarType rebar = null;
+            GetRebarTypes(doc);
             using (Transaction trans = new Transaction(doc, "Tao ĐK thep"))
             {
                 trans.Start();
@@ -71,6 +72,8 @@ namespace Vidu5
                 // The 14 must stay equal to dkthep.Length.
                 for (int i = 0; i < 14; i++)
                 {
+                    if (m_rebarTypes.Any(r => r.Name == "Փ" + dkthep[i]))
+                        continue;
                     rebar = RebarBarType.Create(doc);
 
                     // LayDuongKinhThepChu finds types by this exact name, so prefix and number

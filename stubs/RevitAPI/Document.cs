@@ -138,6 +138,9 @@ namespace Autodesk.Revit.DB
             get => name;
             set
             {
+                // Revit refuses a bar type name that another bar type already holds.
+                if (this is Structure.RebarBarType && value != name && Document?.Elements.Any(e => e is Structure.RebarBarType && e.Name == value) == true)
+                    throw new ArgumentException($"The name \"{value}\" is already in use.");
                 if (Document != null && value != name) Document.Log($"{Describe()} renamed \"{value}\"");
                 name = value;
             }

@@ -107,6 +107,16 @@ beam name=Down b=220 h=500 x1=0 y1=4000 x2=3000 y2=0 level=L2 zjustification=0")
             Assert.Equal("(110, 0, 3350)", Point(beams["Y"].ToaDoDinhDau[0]));
         }
 
+        [Fact]
+        public void MakesEachBarTypeOnceWhenTheColumnJobRanFirst()
+        {
+            UIApplication uiapp = ModelFile.Read(Frame + "select name=C1\npick name=B1\npick name=B2");
+            Run(uiapp, new DrawColumnRebarCommand());
+            Run(uiapp, new DrawBeamRebarCommand());
+
+            Assert.Equal(14, All<Autodesk.Revit.DB.Structure.RebarBarType>(uiapp).Count());
+        }
+
         /// <summary>A point in mm as the journal writes one.</summary>
         static string Point(XYZ mm) => $"({Math.Round(mm.X, 1)}, {Math.Round(mm.Y, 1)}, {Math.Round(mm.Z, 1)})";
     }
