@@ -1566,6 +1566,9 @@ namespace Vidu5
                 // Along-beam coordinates are measured from the first sorted beam's start centre,
                 // so every beam adds them to that same origin.
                 XYZ TamDamDau = dsToaDoDamCotRevit.DsToaDoDamRevit[0].ToaDoDiemTamDau;
+                // A run along Y has its points built as for a run along X and then turned onto Y,
+                // with its bar groups spread across X.
+                bool thangDung = dsToaDoDamCotRevit.DsToaDoDamRevit[0].BeamDirection == "Thang Dung";
 
 
 
@@ -1588,6 +1591,11 @@ namespace Vidu5
                         XYZ tddiem1 = new XYZ(TamDamDau.X + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].XCoordinates[1], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau.Y - dsToaDoDamCotRevit.DsToaDoDamRevit[i].BeRong / 2 + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].toadoX, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDinhDau[0].Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].toadoY);
                         XYZ tddiem2 = new XYZ(TamDamDau.X + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].XCoordinates[2], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau.Y - dsToaDoDamCotRevit.DsToaDoDamRevit[i].BeRong / 2 + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].toadoX, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDinhDau[0].Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].toadoY);
 
+                        if (thangDung)
+                        {
+                            tddiem1 = DoiSangPhuongY(tddiem1, TamDamDau, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau);
+                            tddiem2 = DoiSangPhuongY(tddiem2, TamDamDau, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau);
+                        }
                         // Hook tips keep the bar's X and Y and move only vertically by the hook
                         // offset.
                         XYZ tddiem3 = new XYZ(tddiem1.X, tddiem1.Y, tddiem1.Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].YCoordinates[0]);
@@ -1596,7 +1604,7 @@ namespace Vidu5
 
                         int kieuthanhthep = dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].KieuThanhThep;
                         FamilyInstance ptDam = dsToaDoDamCotRevit.DsToaDoDamRevit[i].DoiTuongDam;
-                        XYZ normaltd1 = new XYZ(0, 1, 0);
+                        XYZ normaltd1 = thangDung ? new XYZ(1, 0, 0) : new XYZ(0, 1, 0);
                         // Total bars in the group is Count times BarsPerGroup. Example: 2 groups
                         // of 2 give 4 bars.
                         int sothanh = dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].ThongSoThep.BarsPerGroup * dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepTren[lop].TSToaDoThanh[vt].ThongSoThep.Count;
@@ -1629,11 +1637,16 @@ namespace Vidu5
                         RebarHookType hookType = null;
                         XYZ tddiem1 = new XYZ(TamDamDau.X + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].XCoordinates[1], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau.Y - dsToaDoDamCotRevit.DsToaDoDamRevit[i].BeRong / 2 + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].toadoX, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDinhDau[0].Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].toadoY);
                         XYZ tddiem2 = new XYZ(TamDamDau.X + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].XCoordinates[2], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau.Y - dsToaDoDamCotRevit.DsToaDoDamRevit[i].BeRong / 2 + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].toadoX, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDinhDau[0].Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].toadoY);
+                        if (thangDung)
+                        {
+                            tddiem1 = DoiSangPhuongY(tddiem1, TamDamDau, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau);
+                            tddiem2 = DoiSangPhuongY(tddiem2, TamDamDau, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau);
+                        }
                         XYZ tddiem3 = new XYZ(tddiem1.X, tddiem1.Y, tddiem1.Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].YCoordinates[0]);
                         XYZ tddiem4 = new XYZ(tddiem2.X, tddiem2.Y, tddiem2.Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].YCoordinates[3]);
                         int kieuthanhthep = dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].KieuThanhThep;
                         FamilyInstance ptDam = dsToaDoDamCotRevit.DsToaDoDamRevit[i].DoiTuongDam;
-                        XYZ normaltd1 = new XYZ(0, 1, 0);
+                        XYZ normaltd1 = thangDung ? new XYZ(1, 0, 0) : new XYZ(0, 1, 0);
                         int sothanh = dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].ThongSoThep.BarsPerGroup * dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].ThongSoThep.Count;
 
                         double KCbotri = dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepDuoi[lop].TSToaDoThanh[vt].KCbotri;
@@ -1663,6 +1676,11 @@ namespace Vidu5
                         XYZ tddiem1 = new XYZ(TamDamDau.X + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepCauTao.TSToaDoThepCauTao.XCoordinates[1], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau.Y - dsToaDoDamCotRevit.DsToaDoDamRevit[i].BeRong / 2 + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepCauTao.TSToaDoThepCauTao.ToaDoThepCtX[j], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDinhDau[0].Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepCauTao.TSToaDoThepCauTao.ToaDoThepCtY[j]);
                         XYZ tddiem2 = new XYZ(TamDamDau.X + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepCauTao.TSToaDoThepCauTao.XCoordinates[2], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau.Y - dsToaDoDamCotRevit.DsToaDoDamRevit[i].BeRong / 2 + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepCauTao.TSToaDoThepCauTao.ToaDoThepCtX[j], dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDinhDau[0].Z + dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepCauTao.TSToaDoThepCauTao.ToaDoThepCtY[j]);
 
+                        if (thangDung)
+                        {
+                            tddiem1 = DoiSangPhuongY(tddiem1, TamDamDau, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau);
+                            tddiem2 = DoiSangPhuongY(tddiem2, TamDamDau, dsToaDoDamCotRevit.DsToaDoDamRevit[i].ToaDoDiemTamDau);
+                        }
                         // Side bar hook points equal the bar ends, since the side bars have no
                         // hooks.
                         XYZ tddiem3 = new XYZ(tddiem1.X, tddiem1.Y, tddiem1.Z);
@@ -1671,7 +1689,7 @@ namespace Vidu5
                         // Side bars are drawn straight from point 2 to point 3.
                         int kieuthanhthep = 1;
                         FamilyInstance ptDam = dsToaDoDamCotRevit.DsToaDoDamRevit[i].DoiTuongDam;
-                        XYZ normaltd1 = new XYZ(0, 1, 0);
+                        XYZ normaltd1 = thangDung ? new XYZ(1, 0, 0) : new XYZ(0, 1, 0);
                         int sothanh = 2;
                         double KCbotri = dsToaDoDamCotRevit.DsToaDoDamRevit[i].ThongSoThepCauTao.TSToaDoThepCauTao.KCbotri;
                         //We dam
@@ -1688,6 +1706,16 @@ namespace Vidu5
 
                 }
             }
+        }
+
+        /// <summary>
+        /// Turns a bar point built for a run along X onto a run along Y: the along-beam offset
+        /// from TamDamDau goes on Y, the across-beam offset from the beam's centre TamDam on X.
+        /// Example: (TamDamDau.X + 3000, TamDam.Y - 69) becomes (TamDam.X - 69, TamDamDau.Y + 3000).
+        /// </summary>
+        static XYZ DoiSangPhuongY(XYZ diem, XYZ TamDamDau, XYZ TamDam)
+        {
+            return new XYZ(TamDam.X + diem.Y - TamDam.Y, TamDamDau.Y + diem.X - TamDamDau.X, diem.Z);
         }
 
         public static void VeThepDaiDam(UIDocument uidoc, ThongSoToaDoDamCotRevit dsToaDoDamCotRevit, ThongSoDVDam DamRDCAD, IList<FamilyInstance> DsDamRevit)

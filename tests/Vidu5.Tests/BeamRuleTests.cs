@@ -108,6 +108,27 @@ beam name=Down b=220 h=500 x1=0 y1=4000 x2=3000 y2=0 level=L2 zjustification=0")
         }
 
         [Fact]
+        public void LaysTheBarsOfARunAlongYOnY()
+        {
+            UIApplication uiapp = ModelFile.Read(@"
+level name=L1 elevation=0
+level name=L2 elevation=3600
+column name=C1 b=300 h=400 x=0 y=0 base=L1 top=L2
+beam name=B1 b=220 h=500 x1=0 y1=0 x2=0 y2=3000 level=L2 zjustification=0
+beam name=B2 b=300 h=500 x1=0 y1=3000 x2=0 y2=7500 level=L2 zjustification=0
+rebarshape name=M_T1
+pick name=B2
+pick name=B1");
+            Run(uiapp, new DrawBeamRebarCommand());
+
+            // Along Y from the run's start, across X from each beam's centre, each group spread across X.
+            List<string> journal = uiapp.ActiveUIDocument.Document.Journal;
+            Assert.Contains(journal, l => l.EndsWith("\"Փ16\" Standard normal (1, 0, 0) curves (-69, 0, 3141)-(-69, 3000, 3141)"));
+            Assert.Contains(journal, l => l.EndsWith("\"Փ20\" Standard normal (1, 0, 0) curves (-107, 3000, 3343)-(-107, 3000, 3143) (-107, 3000, 3143)-(-107, 7500, 3143) (-107, 7500, 3143)-(-107, 7500, 3343)"));
+            Assert.Contains(journal, l => l.EndsWith("\"Փ12\" Standard normal (1, 0, 0) curves (-71, 0, 3277.7)-(-71, 7500, 3277.7)"));
+        }
+
+        [Fact]
         public void MakesEachBarTypeOnceWhenTheColumnJobRanFirst()
         {
             UIApplication uiapp = ModelFile.Read(Frame + "select name=C1\npick name=B1\npick name=B2");
