@@ -250,7 +250,8 @@ namespace Vidu5
         }
         /// <summary>
         /// Each dimension gets its own transaction, so the caller must not have one open. An
-        /// exception before Commit rolls back only this dimension.
+        /// exception before Commit rolls back only this dimension. The dimension takes the first
+        /// dimension type named TenKieuChu, and keeps the default type when none is.
         /// </summary>
         private static  void create_Dimensions(Document doc,XYZ p1,XYZ p2 ,ReferenceArray Refsar,string TenKieuChu)
         {
@@ -259,7 +260,7 @@ namespace Vidu5
             {
                 t.Start("Add New Dimension");
                 var dimension = doc.Create.NewDimension(doc.ActiveView, line, Refsar);
-                dimension.DimensionType.Name = TenKieuChu;
+                dimension.DimensionType = new FilteredElementCollector(doc).OfClass(typeof(DimensionType)).Cast<DimensionType>().FirstOrDefault(dt => dt.Name == TenKieuChu) ?? dimension.DimensionType;
                 t.Commit();
             }
         }

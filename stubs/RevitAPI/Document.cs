@@ -138,8 +138,8 @@ namespace Autodesk.Revit.DB
             get => name;
             set
             {
-                // Revit refuses a bar type name that another bar type already holds.
-                if (this is Structure.RebarBarType && value != name && Document?.Elements.Any(e => e is Structure.RebarBarType && e.Name == value) == true)
+                // Revit refuses a bar or dimension type name that another type of the kind already holds.
+                if ((this is Structure.RebarBarType || this is DimensionType) && value != name && Document?.Elements.Any(e => e.GetType() == GetType() && e.Name == value) == true)
                     throw new ArgumentException($"The name \"{value}\" is already in use.");
                 if (Document != null && value != name) Document.Log($"{Describe()} renamed \"{value}\"");
                 name = value;
@@ -202,7 +202,16 @@ namespace Autodesk.Revit.DB
 
     public class Dimension : Element
     {
-        public DimensionType DimensionType { get; internal set; }
+        DimensionType type;
+        public DimensionType DimensionType
+        {
+            get => type;
+            set
+            {
+                if (type != null && value != type) Document.Log($"{Describe()} type \"{value.Name}\"");
+                type = value;
+            }
+        }
         internal Line Line;
         internal List<Reference> References;
     }

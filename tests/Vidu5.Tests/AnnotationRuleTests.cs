@@ -64,12 +64,16 @@ view type=EngineeringPlan scale=100
 grid name=A x1=0 y1=-1000 x2=0 y2=7000
 grid name=B x1=3000 y1=-1000 x2=3000 y2=7000
 grid name=1 x1=-1000 y1=0 x2=8500 y2=0
-dimensiontype name=D textsize=2.5");
-            DimDoiTuong.TaoDuongDimTruc(uiapp.ActiveUIDocument, "D");
+dimensiontype name=D textsize=2.5
+dimensiontype name=D35 textsize=3.5");
+            DimDoiTuong.TaoDuongDimTruc(uiapp.ActiveUIDocument, "D35");
 
             var dimensions = All<Dimension>(uiapp).ToList();
             Assert.Equal(4, dimensions.Count);
             Assert.All(dimensions, d => Assert.Equal(new[] { "A", "B" }, d.References.Select(r => uiapp.ActiveUIDocument.Document.GetElement(r).Name)));
+            // The named type is given to each dimension; the default type keeps its name.
+            Assert.All(dimensions, d => Assert.Equal("D35", d.DimensionType.Name));
+            Assert.Equal(new[] { "D", "D35" }, All<DimensionType>(uiapp).Select(t => t.Name));
         }
     }
 }
