@@ -13,6 +13,7 @@ using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI.Selection;
 
 using System.IO;
+using System.Globalization;
 namespace Vidu5
 {
     class VeThepCotRDCAD
@@ -57,6 +58,17 @@ namespace Vidu5
             public int[] ThuTuHang = new int[4];
             public double[] PointX = new double[4];
             public double[] PointY = new double[4];
+            /// <summary>
+            /// A copy with its own points, so a shift made for one column leaves the section's
+            /// record, which later columns share, as it was read.
+            /// </summary>
+            public ThongSoChiTietThepDai BanSao()
+            {
+                ThongSoChiTietThepDai banSao = (ThongSoChiTietThepDai)MemberwiseClone();
+                banSao.PointX = (double[])PointX.Clone();
+                banSao.PointY = (double[])PointY.Clone();
+                return banSao;
+            }
         }
         /// <summary>
         /// One main bar. TTHang runs from 1 to SoLopThepH and ColumnIndex from 1 to SoLopThepB; the
@@ -211,8 +223,9 @@ namespace Vidu5
         }
         public static void DocTextDLCot(ref List<DsCotDocText> DanhSachCotDocText)
         {
-            // FileMode.Open throws FileNotFoundException when the file is absent.
-            FileStream textFile = new FileStream("D:/COT TEST LAN 5.RDF", FileMode.Open);
+            // FileMode.Open throws FileNotFoundException when the file is absent. The file is closed
+            // when the method ends, even when a line fails to parse, and its decimals take a dot.
+            using FileStream textFile = new FileStream("D:/COT TEST LAN 5.RDF", FileMode.Open);
             StreamReader reader = new StreamReader(textFile, Encoding.UTF8);
             ThongSoDauVaoVeCot tsvecot = new ThongSoDauVaoVeCot();
             int socau = 0;
@@ -243,15 +256,15 @@ namespace Vidu5
                     args2 = args[i].Split('=');
                     if (args2[0] == "KCdai1")
                     {
-                        KcDaiDauCot = double.Parse(args2[1]);
+                        KcDaiDauCot = double.Parse(args2[1], CultureInfo.InvariantCulture);
                     }
                     if (args2[0] == "KCdai2")
                     {
-                        KcDaiGiuaCot = double.Parse(args2[1]);
+                        KcDaiGiuaCot = double.Parse(args2[1], CultureInfo.InvariantCulture);
                     }
                     if (args2[0] == "KCdai3")
                     {
-                        KcDaiViTriNoi = double.Parse(args2[1]);
+                        KcDaiViTriNoi = double.Parse(args2[1], CultureInfo.InvariantCulture);
                     }
                     if (args2[0] == "KieuNoiThep")
                     {
@@ -259,7 +272,7 @@ namespace Vidu5
                     }
                     if (args2[0] == "Kcng")
                     {
-                        Kcng = double.Parse(args2[1]);
+                        Kcng = double.Parse(args2[1], CultureInfo.InvariantCulture);
                     }
                     if (args2[0] == "NoiThepCot")
                     {
@@ -267,12 +280,12 @@ namespace Vidu5
                         // later multiplied by the column's largest main-bar diameter. The second
                         // goes to vitrinoi.
                         args3 = args2[1].Split(',');
-                        cdainoi = double.Parse(args3[0]);
-                        vitrinoi = double.Parse(args3[1]);
+                        cdainoi = double.Parse(args3[0], CultureInfo.InvariantCulture);
+                        vitrinoi = double.Parse(args3[1], CultureInfo.InvariantCulture);
                     }
                     if (args2[0] == "Lucm")
                     {
-                        ChieuDaiNeoThepMai = double.Parse(args2[1]);
+                        ChieuDaiNeoThepMai = double.Parse(args2[1], CultureInfo.InvariantCulture);
                     }
 
                 }
@@ -354,11 +367,11 @@ namespace Vidu5
                             }
                             if (args2[0] == "RongMC")
                             {
-                                dscot.BeRongCot = double.Parse(args2[1]);
+                                dscot.BeRongCot = double.Parse(args2[1], CultureInfo.InvariantCulture);
                             }
                             if (args2[0] == "CaoMC")
                             {
-                                dscot.ChieuCaoCot = double.Parse(args2[1]);
+                                dscot.ChieuCaoCot = double.Parse(args2[1], CultureInfo.InvariantCulture);
                             }
 
                         }
@@ -418,8 +431,8 @@ namespace Vidu5
                                 // corner), diameter, BarNumber. Six tokens are required.
                                 thepChukt.TTHang = int.Parse(args[0]);
                                 thepChukt.ColumnIndex = int.Parse(args[1]);
-                                thepChukt.CoordinateX = double.Parse(args[2]);
-                                thepChukt.CoordinateY = double.Parse(args[3]);
+                                thepChukt.CoordinateX = double.Parse(args[2], CultureInfo.InvariantCulture);
+                                thepChukt.CoordinateY = double.Parse(args[3], CultureInfo.InvariantCulture);
                                 thepChukt.dkthepChu = int.Parse(args[4]);
                                 thepChukt.BarNumber = int.Parse(args[5]);
                             }
@@ -453,8 +466,8 @@ namespace Vidu5
                             thepDaikt.dkthepDai = int.Parse(args[3]);
                             thepDaikt.sohieuThepDai = int.Parse(args[4]);
                             thepDaikt.kcThepDai = int.Parse(args[5]);
-                            thepDaikt.PointX[0] = double.Parse(args[6]);
-                            thepDaikt.PointY[0] = double.Parse(args[7]);
+                            thepDaikt.PointX[0] = double.Parse(args[6], CultureInfo.InvariantCulture);
+                            thepDaikt.PointY[0] = double.Parse(args[7], CultureInfo.InvariantCulture);
                             Data = reader.ReadLine();
                             socau++;
                             xoakhoangtrang(Data, ref Data);
@@ -462,8 +475,8 @@ namespace Vidu5
                             args = Data.Split(' ');
                             thepDaikt.LayerOrder[1] = int.Parse(args[0]);
                             thepDaikt.ThuTuHang[1] = int.Parse(args[1]);
-                            thepDaikt.PointX[1] = double.Parse(args[2]);
-                            thepDaikt.PointY[1] = double.Parse(args[3]);
+                            thepDaikt.PointX[1] = double.Parse(args[2], CultureInfo.InvariantCulture);
+                            thepDaikt.PointY[1] = double.Parse(args[3], CultureInfo.InvariantCulture);
                             Data = reader.ReadLine();
                             socau++;
                             xoakhoangtrang(Data, ref Data);
@@ -471,8 +484,8 @@ namespace Vidu5
                             args = Data.Split(' ');
                             thepDaikt.LayerOrder[2] = int.Parse(args[0]);
                             thepDaikt.ThuTuHang[2] = int.Parse(args[1]);
-                            thepDaikt.PointX[2] = double.Parse(args[2]);
-                            thepDaikt.PointY[2] = double.Parse(args[3]);
+                            thepDaikt.PointX[2] = double.Parse(args[2], CultureInfo.InvariantCulture);
+                            thepDaikt.PointY[2] = double.Parse(args[3], CultureInfo.InvariantCulture);
                             Data = reader.ReadLine();
                             socau++;
                             xoakhoangtrang(Data, ref Data);
@@ -480,8 +493,8 @@ namespace Vidu5
                             args = Data.Split(' ');
                             thepDaikt.LayerOrder[3] = int.Parse(args[0]);
                             thepDaikt.ThuTuHang[3] = int.Parse(args[1]);
-                            thepDaikt.PointX[3] = double.Parse(args[2]);
-                            thepDaikt.PointY[3] = double.Parse(args[3]);
+                            thepDaikt.PointX[3] = double.Parse(args[2], CultureInfo.InvariantCulture);
+                            thepDaikt.PointY[3] = double.Parse(args[3], CultureInfo.InvariantCulture);
                             dscot.ThepDai.dsthepdai.Add(thepDaikt);
                         }
                     }
@@ -1321,14 +1334,15 @@ namespace Vidu5
                 ThepChuCurves.Add(curves3);
                 XYZ normaltd = new XYZ(0, 1, 0);
                 // Rebar.CreateFromCurves needs every curve in one plane with the given normal. A
-                // vertical bar whose crank keeps X fixed lies in a plane with normal along X.
+                // vertical bar whose crank keeps X fixed lies in a plane with normal along X; any
+                // other crank lies in the plane whose normal is square to the crank in plan.
                 if (Math.Abs(tddiem3.X-tddiem2.X)<0.1)
                 {
                      normaltd = new XYZ(1, 0, 0);
                 }
                 else
                 {
-                     normaltd = new XYZ(1, 1, 0);
+                     normaltd = new XYZ(tddiem3.Y - tddiem2.Y, tddiem2.X - tddiem3.X, 0);
                 }
                 Rebar rebartd = Rebar.CreateFromCurves(doc, RebarStyle.Standard, barTypeTD, hookType, hookType, ptcot, normaltd,
                 ThepChuCurves, RebarHookOrientation.Right, RebarHookOrientation.Left, true, true);
@@ -1528,8 +1542,8 @@ namespace Vidu5
         /// SoLopThepH move Y apart by 15 mm, but only when the lower Y is above the cover, then X
         /// apart by dkmax. Example: inner-row tie with X0 = 100, X2 = 250, Y0 = 300, Y2 = 150 and
         /// dkmax 20 ends at X 85 and 265, Y 320 and 130. Any other KieuThepDai is treated as a
-        /// single leg, handled in the else branch. dsthepdai is the object held in the section's
-        /// list, so the shift stays in that section for any later use of it.
+        /// single leg, handled in the else branch. dsthepdai itself is shifted; BoTriThepDaiCot hands
+        /// it a copy of the section's record.
         /// </summary>
         static public void DieuChinhToaDoThepCot(ThongSoDauVaoVeCot tsvecot, ref ThongSoChiTietThepDai dsthepdai,int dkmax,double KhoangCachUon)
         {
@@ -1823,7 +1837,7 @@ namespace Vidu5
                     {
                         //Chieu dai bo tri thép
                         ThongSoChiTietThepDai dsthepdai = new ThongSoChiTietThepDai();
-                        dsthepdai = tsvecot.ThepDai.dsthepdai[i];
+                        dsthepdai = tsvecot.ThepDai.dsthepdai[i].BanSao();
                         double KhoangCachUon = 0;
                         DieuChinhToaDoThepCot(tsvecot, ref dsthepdai, dkmax, KhoangCachUon);
                         double tdgoc = Util.FootToMm(origin.Z) + 50; //Cao do thanh duoi cung
@@ -1835,7 +1849,7 @@ namespace Vidu5
                     {
                         //Chieu dai bo tri thép
                         ThongSoChiTietThepDai dsthepdai = new ThongSoChiTietThepDai();
-                        dsthepdai = tsvecot.ThepDai.dsthepdai[i];
+                        dsthepdai = tsvecot.ThepDai.dsthepdai[i].BanSao();
                         double KhoangCachUon = 0;
                         // KhoangCachUon is the hook bend diameter of the tie's type, in mm; it is
                         // 0 if no type has that name. Types created by CreateRebarBarTypes carry

@@ -48,6 +48,10 @@ namespace Autodesk.Revit.DB.Structure
             RebarHookType endHook, Element host, XYZ norm, IList<Curve> curves, RebarHookOrientation startHookOrient,
             RebarHookOrientation endHookOrient, bool useExistingShapeIfPossible, bool createNewShape)
         {
+            // Revit refuses curves that do not lie in one plane square to the normal.
+            XYZ origin = curves[0].GetEndPoint(0), unit = norm / norm.Length;
+            if (curves.Any(c => Math.Abs((c.GetEndPoint(0) - origin).Dot(unit)) > 1e-6 || Math.Abs((c.GetEndPoint(1) - origin).Dot(unit)) > 1e-6))
+                throw new ArgumentException("The curves do not lie in the plane of the normal.");
             var rebar = new Rebar { Host = host, BarType = barType, Style = style, Curves = curves.ToList() };
             rebar.AddParameter("Shape", ElementId.InvalidElementId);
             return doc.Add(rebar, $"host {host.Describe()} type \"{barType?.Name}\" {style} normal ({norm.X}, {norm.Y}, {norm.Z}) "

@@ -102,6 +102,20 @@ namespace Vidu5.Tests
         }
 
         [Fact]
+        public void ColumnsThatShareASectionGetTheSameTies()
+        {
+            // C2 and C3 both take the second file column, given a single leg on row 1 here.
+            File.WriteAllText(ColumnFile, Example("COT.RDF").Replace("SoThepDai=1", "SoThepDai=2")
+                .Replace("1 1 225 25", "1 1 225 25\n1 1 1 8 5 150 35 35\n1 1 215 35\n0 0 0 0\n0 0 0 0"));
+            var uiapp = ModelFile.Read(Frame + "column name=C3 b=250 h=350 x=3000 y=0 base=L2 top=L3\nselect name=C1\nselect name=C2\nselect name=C3");
+            Run(uiapp, new DrawColumnRebarCommand());
+
+            Curve Leg(string column) => Rebars(uiapp, column, RebarStyle.StirrupTie).Last().Curves.Single();
+            Assert.Equal("(-104, -115, 3650)-(104, -115, 3650)", Leg("C2").ToString());
+            Assert.Equal("(2896, -115, 3650)-(3104, -115, 3650)", Leg("C3").ToString());
+        }
+
+        [Fact]
         public void SpreadsTiesAroundTheMainBars()
         {
             var column = new ThongSoDauVaoVeCot { CoverThickness = 25, BeRongCot = 300, ChieuCaoCot = 400 };
