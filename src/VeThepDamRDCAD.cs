@@ -12,6 +12,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB.Visual;
 using System.IO;
+using System.Globalization;
 using System.Windows.Forms;
 using Document = Autodesk.Revit.DB.Document;
 using Application = Autodesk.Revit.ApplicationServices.Application;
@@ -282,9 +283,10 @@ namespace Vidu5
         public static void DocDuLieuDamRDCAD(ref List<ThongSoDVDam> dsDamDocRDCAD)
         {
             ////Khoi tao ham doc file
-            FileStream fsDamRDCAD = new FileStream(@"G:/TEST REVIT-DAM/RDCAD DAM 2.RDF", FileMode.Open);
-            // Numbers are parsed with the current culture, so the decimal point in values such as
-            // 3000.0 must match it.
+            // Closed when the method ends, even when a line fails to parse.
+            using FileStream fsDamRDCAD = new FileStream(@"G:/TEST REVIT-DAM/RDCAD DAM 2.RDF", FileMode.Open);
+            // Numbers are parsed with the invariant culture, so values such as 3000.0 read the
+            // same whatever the user's decimal mark.
             StreamReader streamDamRDCAD = new StreamReader(fsDamRDCAD, Encoding.UTF8);
         string tDamRDCAD = "";
             string[] spDamRDCAD = null;
@@ -321,14 +323,14 @@ namespace Vidu5
                     // Header fields by position: 0 name, 1 SoLuong, 3 elevation, 5 cover, 8
                     // stirrup "diameter,spacing". The other positions are not read.
                     ID = spDamRDCAD[3].Split('=');
-                    dvDam.BeamElevation = double.Parse(ID[1]);
+                    dvDam.BeamElevation = double.Parse(ID[1], CultureInfo.InvariantCulture);
                     ID = spDamRDCAD[5].Split('=');
-                    dvDam.ChieuDayBV = double.Parse(ID[1]);
+                    dvDam.ChieuDayBV = double.Parse(ID[1], CultureInfo.InvariantCulture);
                     ID = spDamRDCAD[8].Split('=');
                     element = ID[1].Split(',');
                     dvDam.StirrupDiameter = int.Parse(element[0]);
 
-                    dvDam.StirrupSpacing = double.Parse(element[1]);
+                    dvDam.StirrupSpacing = double.Parse(element[1], CultureInfo.InvariantCulture);
                 }
 
                 tDamRDCAD = streamDamRDCAD.ReadLine();
@@ -354,11 +356,11 @@ namespace Vidu5
                     {
                         dvNhip.index = int.Parse(spDamRDCAD[1]);
                         ID = spDamRDCAD[2].Split('=');//=1=3000.0
-                        dvNhip.SpanLength = double.Parse(ID[1]);
+                        dvNhip.SpanLength = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[4].Split('=');//b=0,h=0
                         element = ID[1].Split(',');
-                        dvNhip.Width = double.Parse(element[0]);
-                        dvNhip.Height = double.Parse(element[1]);
+                        dvNhip.Width = double.Parse(element[0], CultureInfo.InvariantCulture);
+                        dvNhip.Height = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[5].Split('=');//TDP=2,18,150
                         element = ID[1].Split(',');
                         dvNhip.SoNhanhTDP = int.Parse(element[0]);
@@ -386,19 +388,19 @@ namespace Vidu5
                         if (spDamRDCAD != null)
                         {
                             ID = spDamRDCAD[1].Split('=');
-                            dvDamPhu.OffsetX = double.Parse(ID[1]);
+                            dvDamPhu.OffsetX = double.Parse(ID[1], CultureInfo.InvariantCulture);
                             ID = spDamRDCAD[2].Split('=');
-                            dvDamPhu.OffsetY = double.Parse(ID[1]);
+                            dvDamPhu.OffsetY = double.Parse(ID[1], CultureInfo.InvariantCulture);
                             ID = spDamRDCAD[3].Split('=');
                             element = ID[1].Split(',');
-                            dvDamPhu.Width = double.Parse(element[0]);
-                            dvDamPhu.Height = double.Parse(element[1]);
+                            dvDamPhu.Width = double.Parse(element[0], CultureInfo.InvariantCulture);
+                            dvDamPhu.Height = double.Parse(element[1], CultureInfo.InvariantCulture);
                             ID = spDamRDCAD[4].Split('=');
                             element = ID[1].Split(',');
                             dvDamPhu.SoThanhTrai = int.Parse(element[0]);
                             dvDamPhu.SoThanhPhai = int.Parse(element[1]);
-                            dvDamPhu.DKGiaCuong = double.Parse(element[2]);
-                            dvDamPhu.KCGiaCuong = double.Parse(element[3]);
+                            dvDamPhu.DKGiaCuong = double.Parse(element[2], CultureInfo.InvariantCulture);
+                            dvDamPhu.KCGiaCuong = double.Parse(element[3], CultureInfo.InvariantCulture);
                         }
                         dvNhip.SecondaryBeams.Add(dvDamPhu);
                     }
@@ -440,32 +442,34 @@ namespace Vidu5
                     if (spDamRDCAD != null)
                     {
                         ID = spDamRDCAD[0].Split('=');
-                        dvGoi.SupportLength = double.Parse(ID[1]);
+                        dvGoi.SupportLength = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[1].Split('=');
                         element = ID[1].Split(',');
                         dvGoi.Name1 = element[0];
                         dvGoi.Name2 = element[1];
                         ID = spDamRDCAD[2].Split('=');
                         element = ID[1].Split(',');
-                        dvGoi.Spacing1 = double.Parse(element[0]);
-                        dvGoi.Spacing2 = double.Parse(element[1]);
+                        dvGoi.Spacing1 = double.Parse(element[0], CultureInfo.InvariantCulture);
+                        dvGoi.Spacing2 = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[3].Split('=');
                         dvGoi.BarTypeCode = ID[1];
 
                         ID = spDamRDCAD[4].Split('=');
                         element = ID[1].Split(',');
-                        dvGoi.Gap1 = double.Parse(element[0]);
-                        dvGoi.Gap2 = double.Parse(element[1]);
+                        dvGoi.Gap1 = double.Parse(element[0], CultureInfo.InvariantCulture);
+                        dvGoi.Gap2 = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[5].Split('=');
                         element = ID[1].Split(',');
-                        dvGoi.LechTrucTrai = double.Parse(element[0]);
-                        dvGoi.LechTrucPhai = double.Parse(element[1]);
+                        dvGoi.LechTrucTrai = double.Parse(element[0], CultureInfo.InvariantCulture);
+                        dvGoi.LechTrucPhai = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[6].Split('=');
                         element = ID[1].Split(',');
-                        dvGoi.Cover1 = double.Parse(element[0]);
-                        dvGoi.Cover2 = double.Parse(element[1]);
+                        dvGoi.Cover1 = double.Parse(element[0], CultureInfo.InvariantCulture);
+                        dvGoi.Cover2 = double.Parse(element[1], CultureInfo.InvariantCulture);
+                        // The line has no type field of its own: the type is the whole part of the
+                        // length, which may hold decimals.
                         ID = spDamRDCAD[0].Split('=');
-                        dvGoi.SupportType = int.Parse(ID[1]);
+                        dvGoi.SupportType = (int)double.Parse(ID[1], CultureInfo.InvariantCulture);
                     }
 
 
@@ -509,11 +513,11 @@ namespace Vidu5
                         ID = spDamRDCAD[6].Split('=');
                         element = ID[1].Split(',');
                         duLieuThep.TD1_Truc = int.Parse(element[0]);
-                        duLieuThep.Position1Coordinate = double.Parse(element[1]);
+                        duLieuThep.Position1Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[7].Split('=');
                         element = ID[1].Split(',');
                         duLieuThep.TD2_Truc = int.Parse(element[0]);
-                        duLieuThep.Position2Coordinate = double.Parse(element[1]);
+                        duLieuThep.Position2Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[8].Split('=');
                         duLieuThep.BarKind = int.Parse(ID[1]);//Kieu thanh thep
                         ID = spDamRDCAD[9].Split('=');
@@ -521,15 +525,15 @@ namespace Vidu5
                         // The file order is hook 1, bend 1, hook 2, bend 2, which differs from the
                         // field order of DuLieuThep.
                         ID = spDamRDCAD[10].Split('=');
-                        duLieuThep.Hook1Length = double.Parse(ID[1]);
+                        duLieuThep.Hook1Length = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[11].Split('=');
-                        duLieuThep.Bend1Radius = double.Parse(ID[1]);
+                        duLieuThep.Bend1Radius = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[12].Split('=');
-                        duLieuThep.Hook2Length = double.Parse(ID[1]);
+                        duLieuThep.Hook2Length = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[13].Split('=');
-                        duLieuThep.Bend2Radius = double.Parse(ID[1]);
+                        duLieuThep.Bend2Radius = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[14].Split('=');
-                        duLieuThep.Angle = double.Parse(ID[1]);
+                        duLieuThep.Angle = double.Parse(ID[1], CultureInfo.InvariantCulture);
                     }
                     tsthepdam.DLThepDuoi.Add(duLieuThep);
                 }
@@ -569,23 +573,23 @@ namespace Vidu5
                         ID = spDamRDCAD[6].Split('=');
                         element = ID[1].Split(',');
                         duLieuThep.TD1_Truc = int.Parse(element[0]);
-                        duLieuThep.Position1Coordinate = double.Parse(element[1]);
+                        duLieuThep.Position1Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[7].Split('=');
                         element = ID[1].Split(',');
                         duLieuThep.TD2_Truc = int.Parse(element[0]);
-                        duLieuThep.Position2Coordinate = double.Parse(element[1]);
+                        duLieuThep.Position2Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[8].Split('=');
                         duLieuThep.BarKind = int.Parse(ID[1]);//Kieu thanh thep
                         ID = spDamRDCAD[9].Split('=');
                         duLieuThep.LengthType = ID[1];//Loai thep
                         ID = spDamRDCAD[10].Split('=');
-                        duLieuThep.Hook1Length = double.Parse(ID[1]);
+                        duLieuThep.Hook1Length = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[11].Split('=');
-                        duLieuThep.Bend1Radius = double.Parse(ID[1]);
+                        duLieuThep.Bend1Radius = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[12].Split('=');
-                        duLieuThep.Hook2Length = double.Parse(ID[1]);
+                        duLieuThep.Hook2Length = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[13].Split('=');
-                        duLieuThep.Bend2Radius = double.Parse(ID[1]);
+                        duLieuThep.Bend2Radius = double.Parse(ID[1], CultureInfo.InvariantCulture);
 
 
                     }
@@ -615,17 +619,17 @@ namespace Vidu5
                         ID = spDamRDCAD[0].Split('=');
                         duLieuThepDai.Shape = int.Parse(ID[1]);
                         ID = spDamRDCAD[1].Split('=');
-                        duLieuThepDai.Spacing = double.Parse(ID[1]);
+                        duLieuThepDai.Spacing = double.Parse(ID[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[2].Split('=');
                         duLieuThepDai.Diameter = int.Parse(ID[1]);
                         ID = spDamRDCAD[3].Split('=');
                         element = ID[1].Split(',');
                         duLieuThepDai.Span1Name = int.Parse(element[0]);
-                        duLieuThepDai.Span1Coordinate = double.Parse(element[1]);
+                        duLieuThepDai.Span1Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[4].Split('=');
                         element = ID[1].Split(',');
                         duLieuThepDai.Span2Name = int.Parse(element[0]);
-                        duLieuThepDai.Span2Coordinate = double.Parse(element[1]);
+                        duLieuThepDai.Span2Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[5].Split('=');
                         duLieuThepDai.Kind = int.Parse(ID[1]);
                     }
@@ -661,11 +665,11 @@ namespace Vidu5
                         ID = spDamRDCAD[3].Split('=');
                         element = ID[1].Split(',');
                         duLieuThepct.Span1Name = int.Parse(element[0]);
-                        duLieuThepct.Span1Coordinate = double.Parse(element[1]);
+                        duLieuThepct.Span1Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[4].Split('=');
                         element = ID[1].Split(',');
                         duLieuThepct.Span2Name = int.Parse(element[0]);
-                        duLieuThepct.Span2Coordinate = double.Parse(element[1]);
+                        duLieuThepct.Span2Coordinate = double.Parse(element[1], CultureInfo.InvariantCulture);
                         ID = spDamRDCAD[5].Split('=');
                         duLieuThepct.LengthType = ID[1];
                     }
@@ -982,12 +986,12 @@ namespace Vidu5
                     {
                         // Every side bar is placed at the first face. The second face comes from
                         // the two-bar layout when drawing.
-                        toaDoCT.ToaDoThepCtX.Add(DamRDCAD.ChieuDayBV + dkDai + thepCT.Diameter / 2);
+                        toaDoCT.ToaDoThepCtX.Add(DamRDCAD.ChieuDayBV + dkDai + thepCT.Diameter / 2.0);
                         toaDoCT.ToaDoThepCtY.Add(DamRDCAD.ChieuDayBV + dkDai + (j + 1) * kcThepCT);
                     }
                     // KCbotri here is the centre-to-centre distance between the two side faces'
                     // bars.
-                    toaDoCT.KCbotri = dam.BeRong - 2 * (DamRDCAD.ChieuDayBV + dkDai + thepCT.Diameter / 2);
+                    toaDoCT.KCbotri = dam.BeRong - 2 * (DamRDCAD.ChieuDayBV + dkDai + thepCT.Diameter / 2.0);
                 }
             }
         }
@@ -1081,14 +1085,14 @@ namespace Vidu5
                     // 20: top layer 0 is at 500 - 25 - 8 - 10 = 457, top layer 1 at 457 - 70 =
                     // 387, bottom layer 0 at 43.
                     double toaDoY = laThepTren
-                        ? dam.ChieuCao - chieuDayBV - dkDai - dk / 2 - lop * (kcLop + dk)
-                        : chieuDayBV + dkDai + dk / 2 + lop * (kcLop + dk);
+                        ? dam.ChieuCao - chieuDayBV - dkDai - dk / 2.0 - lop * (kcLop + dk)
+                        : chieuDayBV + dkDai + dk / 2.0 + lop * (kcLop + dk);
 
                     if (toaDo.ThongSoThep.Position == 1)
                     {
                         // Position 1 is the corner group; its first bar centre is cover + stirrup
                         // + half a bar from the side face.
-                        toaDo.toadoX = chieuDayBV + dkDai + dk / 2;
+                        toaDo.toadoX = chieuDayBV + dkDai + dk / 2.0;
                         toaDo.toadoY = toaDoY;
                         toaDo.KCbotri = dam.BeRong - 2 * chieuDayBV - 2 * dkDai - dk;
                     }
@@ -1112,7 +1116,7 @@ namespace Vidu5
                         double kcThanh = beRongBoTri / (soThanh - 1);
                         // This group starts one gap in from the corner bar, so the two outer
                         // positions stay free for the Position 1 group.
-                        toaDo.toadoX = chieuDayBV + dkDai + dk / 2 + kcThanh;
+                        toaDo.toadoX = chieuDayBV + dkDai + dk / 2.0 + kcThanh;
                         toaDo.toadoY = toaDoY;
                         // The group covers soThanh - 3 gaps. Example with b 300, cover 25, stirrup
                         // 8, bar 20 and four bars: width 214, gap 71.33, first bar at 43 + 71.33 =

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -81,6 +83,27 @@ namespace Vidu5.Tests
             ThongSoToaDoThepChuPhang side = b1.ThongSoThepCauTao.TSToaDoThepCauTao;
             Assert.Equal(new[] { 177.67, 322.33 }, side.ToaDoThepCtY.Select(y => Math.Round(y, 2)));
             Assert.Equal(new[] { 39.0, 142 }, new[] { side.ToaDoThepCtX[0], side.KCbotri });
+        }
+
+        [Fact]
+        public void BothReadersTakeADecimalPointUnderACommaCulture()
+        {
+            File.WriteAllText(BeamFile, Example("DAM.RDF").Replace("L=3000 ", "L=3000.5 ").Replace("L=300 Ten=A", "L=300.5 Ten=A"));
+            File.WriteAllText(ColumnFile, Example("COT.RDF").Replace("KCdai1=100", "KCdai1=100.5"));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("vi-VN");
+            try
+            {
+                ThongSoDVDam beam = ReadBeam();
+                Assert.Equal(new[] { 3000.5, 300.5 }, new[] { beam.Spans[0].SpanLength, beam.Supports[0].SupportLength });
+                var columns = new List<VeThepCotRDCAD.DsCotDocText>();
+                VeThepCotRDCAD.DocTextDLCot(ref columns);
+                Assert.Equal(100.5, columns[0].SectionList[0].ThepDai.SpacingAtColumnStart);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
