@@ -129,14 +129,17 @@ namespace Vidu5
         }
 
         /// <summary>
-        /// Sorts every tag symbol in the project into the three static lists. Entries are only ever
-        /// added.
+        /// Sorts every tag symbol in the project into the three static lists, emptied first so that
+        /// they hold this document's symbols only.
         /// </summary>
         static void LayDuLieuCacKieuTag(UIDocument uidoc)
         {
             // Tag phần tử
 
             Document doc = uidoc.Document;
+            m_categoryTagTypesBeam.Clear();
+            m_categoryTagTypesColumn.Clear();
+            m_categoryTagTypesWall.Clear();
 
             FilteredElementCollector collector = new FilteredElementCollector(doc);
             IList<Element> families = collector.OfClass(typeof(Family)).ToElements();
@@ -265,10 +268,11 @@ namespace Vidu5
             foreach (FamilyInstance m_columnType in m_columnList)
             {
                 LocationPoint m_colum_Location = m_columnType.Location as LocationPoint;
-                XYZ xyz_mid_column = m_colum_Location.Point;
+                // A slanted column has a location curve instead; its tag goes at the curve's middle.
+                XYZ xyz_mid_column = m_colum_Location != null ? m_colum_Location.Point : (m_columnType.Location as LocationCurve).Curve.Evaluate(0.5, true);
                 // Each tag gets its own transaction, so tags created before a failure stay
-                // committed.
-                Transaction transaction = new Transaction(doc);
+                // committed; a failure rolls back its own.
+                using Transaction transaction = new Transaction(doc);
                 transaction.Start("Create new tag");
                 Reference re = new Reference(m_columnType);
                 // Horizontal tag at the column's location point. TagColumn passes no leader.
@@ -322,9 +326,9 @@ namespace Vidu5
                 Location m_curve = m_beam.Location;
                 LocationCurve m_curve_liste = m_curve as LocationCurve;
                 Curve m_kietdoan = m_curve_liste.Curve;
-                // The direction and endpoints below need the beam's location curve to be a
-                // straight Line.
-                Line m_beam_kietdoan = m_kietdoan as Line;
+                // The direction and endpoints below come from a straight line: a curved beam's
+                // chord between its end points.
+                Line m_beam_kietdoan = m_kietdoan as Line ?? Line.CreateBound(m_kietdoan.GetEndPoint(0), m_kietdoan.GetEndPoint(1));
                 XYZ xyz_beam_kietdoan = m_beam_kietdoan.Direction;
                 // Vector chỉ hướng của Pháp tuyến x Vector chỉ  hướng dầm = Vector chỉ hướng Pháp tuyến mặt dầm
                 XYZ xyz_beam_z_axis = XYZ.BasisZ;
@@ -405,7 +409,7 @@ namespace Vidu5
                 TinhToanToaDoViTriDatTextBeam(DiemDau, DiemCuoi, 3.5 * Scaleview * tileFootMM, ref midwall2);
                 XYZ xyz_beam_mid = midwall2;
 
-                Transaction transaction = new Transaction(doc);
+                using Transaction transaction = new Transaction(doc);
                 transaction.Start("Create new tag");
                 Reference re = new Reference(m_beam);
                 IndependentTag itag = IndependentTag.Create(doc, doc.ActiveView.Id, re, leader, tagMode, tagOrientation, xyz_beam_mid);
@@ -417,9 +421,8 @@ namespace Vidu5
         public static void TagWall(UIDocument uidoc)
         {
             Document doc = uidoc.Document;
-            // Collects every wall in the project, not only those in the active view. The tags are
-            // still created in the active view.
-            FilteredElementCollector collector = new FilteredElementCollector(doc);
+            // Only walls visible in the active view, where the tags are created.
+            FilteredElementCollector collector = new FilteredElementCollector(doc, doc.ActiveView.Id);
             ICollection<Element> walls = collector.OfClass(typeof(Wall)).ToElements();
             if (walls.Count > 0)
             {
@@ -455,7 +458,7 @@ namespace Vidu5
                 XYZ end = m_wallCurve.Curve.GetEndPoint(1);
                 XYZ midwall = m_wallCurve.Curve.Evaluate(0.5, true);
                 Reference re = new Reference(wall);
-                Transaction transaction = new Transaction(doc);
+                using Transaction transaction = new Transaction(doc);
                 transaction.Start("Create new tag");
                 IndependentTag itag = IndependentTag.Create(doc, doc.ActiveView.Id, re, true, tagMode, tagOrientation, midwall);
                 XYZ DiemDau = new XYZ(0, 0, 0);

@@ -127,6 +127,8 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<Parameter> Parameters = new List<Parameter>();
         internal ElementId TypeId = ElementId.InvalidElementId;
+        /// <summary>Not shown in the active view (on another level, say).</summary>
+        internal bool Hidden;
         string name = "";
 
         public Document Document { get; internal set; }
@@ -244,6 +246,7 @@ namespace Autodesk.Revit.DB
             TagMode tagMode, TagOrientation tagOrientation, XYZ pnt)
         {
             var tag = new IndependentTag { head = pnt, Tagged = document.GetElement(referenceToTag) };
+            if (tag.Tagged.Hidden) throw new ArgumentException($"{tag.Tagged.Describe()} is not shown in the view.");
             return document.Add(tag, $"on {tag.Tagged.Describe()} head {pnt} leader {addLeader}");
         }
         internal Element Tagged;
@@ -297,10 +300,10 @@ namespace Autodesk.Revit.DB
     {
         IEnumerable<Element> items;
         public FilteredElementCollector(Document document) { items = document.Elements.ToList(); }
-        /// <summary>What the view shows: every element that is not a type or a view.</summary>
+        /// <summary>What the view shows: every element that is not a type, a view or hidden.</summary>
         public FilteredElementCollector(Document document, ElementId viewId)
         {
-            items = document.Elements.Where(e => !(e is ElementType) && !(e is View)).ToList();
+            items = document.Elements.Where(e => !(e is ElementType) && !(e is View) && !e.Hidden).ToList();
         }
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds)
         {

@@ -70,6 +70,30 @@ namespace Autodesk.Revit.DB
         public override string ToString() => $"{p0}-{p1}";
     }
 
+    /// <summary>A circular arc from end0 through pointOnArc to end1.</summary>
+    public class Arc : Curve
+    {
+        XYZ centre, u, v;
+        double radius, sweep;
+
+        public static Arc Create(XYZ end0, XYZ end1, XYZ pointOnArc)
+        {
+            XYZ a = end1 - end0, b = pointOnArc - end0, n = a.CrossProduct(b);
+            XYZ centre = end0 + (b.CrossProduct(n) * a.Dot(a) + n.CrossProduct(a) * b.Dot(b)) / (2 * n.Dot(n));
+            double radius = (end0 - centre).Length;
+            XYZ u = (end0 - centre) / radius, v = u.CrossProduct(n) / n.Length;
+            double sweep = Math.Atan2((end1 - centre).Dot(v), (end1 - centre).Dot(u));
+            return new Arc { centre = centre, u = u, v = v, radius = radius, sweep = sweep < 0 ? sweep + 2 * Math.PI : sweep };
+        }
+        public override XYZ GetEndPoint(int index) => Evaluate(index, true);
+        /// <summary>The point at an angle from end0, or at that share of the sweep when normalized.</summary>
+        public override XYZ Evaluate(double parameter, bool normalized)
+        {
+            double angle = normalized ? parameter * sweep : parameter;
+            return centre + u * (radius * Math.Cos(angle)) + v * (radius * Math.Sin(angle));
+        }
+    }
+
     public class IntersectionResult
     {
         public XYZ XYZPoint { get; internal set; }

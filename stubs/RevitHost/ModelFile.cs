@@ -1,6 +1,7 @@
 // Stand-in for Revit opening a model: reads the host's plain model file into the Revit API stand-in.
 // One item a line, "#" starts a comment, key=value tokens (values with spaces in double quotes), lengths
-// in mm turned into feet, angles in degrees. Revit itself cannot run here.
+// in mm turned into feet, angles in degrees. Any element may carry hidden=yes: not shown in the active view.
+// Revit itself cannot run here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -137,6 +138,7 @@ namespace RevitHost
                         throw new FormatException($"line {n + 1}: unknown item \"{item.Kind}\"");
                 }
                 if (item.Has("name")) e.Name = item.Text("name");
+                e.Hidden = item.Has("hidden") && item.Text("hidden") == "yes";
                 if (e.Id.IntegerValue < 0) doc.Add(e);
                 byName[e.Name] = e;
             }

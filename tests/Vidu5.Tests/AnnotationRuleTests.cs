@@ -28,6 +28,21 @@ tagtype name=TD category=""Structural Framing Tags""");
         }
 
         [Fact]
+        public void TagsASlantedColumnAtItsMiddleAndACurvedBeamOffItsChord()
+        {
+            var uiapp = ModelFile.Read(Frame + "tagtype name=TD category=\"Structural Framing Tags\"\ntagtype name=TC category=\"Structural Column Tags\"");
+            FamilyInstance Element(string name) => All<FamilyInstance>(uiapp).Single(e => e.Name == name);
+            Element("C2").Location = new LocationCurve { Curve = Line.CreateBound(Point(0, 0, 3600), Point(1000, 0, 7200)) };
+            Element("B2").Location = new LocationCurve { Curve = Arc.Create(Point(3000, 0, 3600), Point(7500, 0, 3600), Point(5250, 1000, 3600)) };
+            cmdTagDoiTuong.TagCauKien(uiapp.ActiveUIDocument, true, true, false);
+
+            var heads = All<IndependentTag>(uiapp).ToDictionary(t => t.Tagged.Name, t => t.TagHeadPosition.ToString());
+            Assert.Equal("(500, 0, 5400)", heads["C2"]);
+            // 350 mm off the top edge of the 300 mm beam, on the +Y side of the chord from (3000, 0) to (7500, 0).
+            Assert.Equal("(5250, 500, 3600)", heads["B2"]);
+        }
+
+        [Fact]
         public void TagsOnlyOnAStructuralPlan()
         {
             var uiapp = ModelFile.Read(Frame.Replace("EngineeringPlan", "FloorPlan") + "tagtype name=TD category=\"Structural Framing Tags\"");

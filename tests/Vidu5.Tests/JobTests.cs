@@ -59,6 +59,7 @@ namespace Vidu5.Tests
         {
             var uiapp = ModelFile.Read(Frame + @"
 wall name=W1 x1=0 y1=6000 x2=6000 y2=6000
+wall name=W2 x1=0 y1=0 x2=0 y2=6000 hidden=yes
 tagtype name=TD category=""Structural Framing Tags""
 tagtype name=TC category=""Structural Column Tags""
 tagtype name=TW category=""Wall Tags""");
@@ -70,6 +71,7 @@ tagtype name=TW category=""Wall Tags""");
             Assert.Equal("(0, 0, 0)", heads["C2"]);
             Assert.Equal("(3750, 6500, 0)", heads["W1"]);
             Assert.Equal("(3250, 6500, 0)", All<IndependentTag>(uiapp).Single(t => t.Tagged.Name == "W1").LeaderElbow.ToString());
+            // W2 is not shown in the view, so it gets no tag.
             Assert.Equal(5, heads.Count);
         }
 
