@@ -289,9 +289,6 @@ namespace Vidu5
         {
             bool f = false;
 
-            // Same value as the static field, which this local hides.
-            double tyle = 3.2808398950131233e-3;
-
             XYZ pt1 = new XYZ(0, 0, 0);
             // 2000 mm ≈ 6.56 ft.
             XYZ pt2 = new XYZ(2000*tyle, 0, 0);

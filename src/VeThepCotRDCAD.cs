@@ -186,9 +186,7 @@ namespace Vidu5
                 {
                     t.Start();
 
-                    // The bound 14 is the length of dkthep; adding a diameter there needs this
-                    // bound changed too.
-                    for (int i = 0; i < 14; i++)
+                    for (int i = 0; i < dkthep.Length; i++)
                     {
                         if (m_rebarTypes.Any(r => r.Name == "Փ" + dkthep[i]))
                             continue;

@@ -59,7 +59,7 @@ namespace Vidu5
 
         public static int[] dkthep = new int[] { 6, 8, 10, 12, 14, 16, 18, 20, 22, 25, 28, 32, 36, 40 };
         /// <summary>
-        /// Adds one bar type for each of the 14 diameters in dkthep that has none yet. Each bend and
+        /// Adds one bar type for each of the diameters in dkthep that has none yet. Each bend and
         /// hook diameter is 5 times the bar diameter; example: 20 mm gives 100 mm.
         /// </summary>
         public static void CreateRebarBarTypes(Document doc)
@@ -70,8 +70,7 @@ namespace Vidu5
             {
                 trans.Start();
 
-                // The 14 must stay equal to dkthep.Length.
-                for (int i = 0; i < 14; i++)
+                for (int i = 0; i < dkthep.Length; i++)
                 {
                     if (m_rebarTypes.Any(r => r.Name == "Փ" + dkthep[i]))
                         continue;

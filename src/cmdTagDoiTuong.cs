@@ -446,8 +446,6 @@ namespace Vidu5
         }
         public static void CreateTagWall(UIDocument uidoc, List<Wall> ds_wall)
         {
-            // Same 1 mm-to-feet factor as tileFootMM.
-            double decalage = 1 / 304.8;
             Document doc = uidoc.Document;
             foreach (Wall wall in ds_wall)
             {
@@ -476,9 +474,9 @@ namespace Vidu5
                 itag.LeaderEndCondition = LeaderEndCondition.Free;
                 // Fixed model offsets that do not depend on view scale. The elbow is 250 mm along
                 // ±X and 500 mm along +Y; the head (507) is 750 mm along ±X. 250 mm ≈ 0.820 ft.
-                XYZ diadiem = midwall + new XYZ(Chieu * 25 * 10 * decalage, 50 * 10 * decalage, 0);
+                XYZ diadiem = midwall + new XYZ(Chieu * 25 * 10 * tileFootMM, 50 * 10 * tileFootMM, 0);
                 itag.LeaderElbow = diadiem;
-                XYZ diadiem2 = midwall + new XYZ(Chieu * 75 * 10 * decalage, 50 * 10 * decalage, 0);
+                XYZ diadiem2 = midwall + new XYZ(Chieu * 75 * 10 * tileFootMM, 50 * 10 * tileFootMM, 0);
                 itag.TagHeadPosition = diadiem2;
                 transaction.Commit();
             }
