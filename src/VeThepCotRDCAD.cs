@@ -195,7 +195,7 @@ namespace Vidu5
 
                         // Diameters in dkthep are mm. All bend diameters are 5·d, so Փ16 gets 80
                         // mm.
-                        rebarType.BarDiameter = Util.MmToFoot((double)dkthep[i]);
+                        rebarType.BarDiameter = Util.MmToFoot(dkthep[i]);
                         rebarType.MaximumBendRadius =5* rebarType.BarDiameter;
                         rebarType.StirrupTieBendDiameter =5* rebarType.BarDiameter;
                         rebarType.StandardBendDiameter =5* rebarType.BarDiameter;
@@ -609,8 +609,7 @@ namespace Vidu5
 
                 if (item.Name == TenLopBV)
                 {
-                    RebarCoverType coverTypes = item as RebarCoverType;
-                    coverType = coverTypes;
+                    coverType = item as RebarCoverType;
                 }
             }
             using (Transaction transation = new Transaction(doc))
@@ -649,8 +648,7 @@ namespace Vidu5
 
                 if (item.Name == TenLopBV)
                 {
-                    RebarCoverType coverTypes = item as RebarCoverType;
-                    coverType = coverTypes;
+                    coverType = item as RebarCoverType;
                 }
             }
                 if (!ele.LookupParameter("Rebar Cover - Top Face").IsReadOnly)
@@ -712,7 +710,7 @@ namespace Vidu5
             int dem = 0;
             foreach (FamilyInstance cot in collectorsatecot)
             {
-                ThongSoDauVaoVeCot dscot = new ThongSoDauVaoVeCot();
+                ThongSoDauVaoVeCot dscot;
 
                 if (dem == 0)
                 {
@@ -884,9 +882,7 @@ namespace Vidu5
             //Them Lam thep cot tren
             if (!ThongSoKhoangCach.KQTongHop)
             {
-                double bcotphiatren = bcot2;
-                double hcotphiatren = hcot2;
-                XacDinhToaDoThepCotTren(tsvecot, origin2, bcotphiatren, hcotphiatren, GocXoay, ref ThongSoKhoangCach.dsthepChuCotTren,ref ThongSoKhoangCach.dsToaDoKGCotTren);
+                XacDinhToaDoThepCotTren(tsvecot, origin2, bcot2, hcot2, GocXoay, ref ThongSoKhoangCach.dsthepChuCotTren,ref ThongSoKhoangCach.dsToaDoKGCotTren);
             }
         }
 
@@ -1378,8 +1374,7 @@ namespace Vidu5
                         LayDuongKinhThepChu(doc, tsvecot.ThepChu.dsthepChu[i].dkthepChu,ref kieuthep);
                             GetHookTypes(doc);
                             RebarHookType hookType=null;
-                        ThongSoChiTietThepChu dsthepChub = new ThongSoChiTietThepChu();
-                        dsthepChub = tsvecot.ThepChu.dsthepChu[i];
+                        ThongSoChiTietThepChu dsthepChub = tsvecot.ThepChu.dsthepChu[i];
                         XYZ normal = new XYZ(1, 1, 0);
                         XYZ tddiem1 = new XYZ();
                         XYZ tddiem2 = new XYZ();
@@ -1451,8 +1446,7 @@ namespace Vidu5
                         LayDuongKinhThepChu(doc, tsvecot.ThepChu.dsthepChu[i].dkthepChu, ref kieuthep);
                         GetHookTypes(doc);
                         RebarHookType hookType = null;
-                        ThongSoChiTietThepChu dsthepChuh = new ThongSoChiTietThepChu();
-                        dsthepChuh = tsvecot.ThepChu.dsthepChu[i];
+                        ThongSoChiTietThepChu dsthepChuh = tsvecot.ThepChu.dsthepChu[i];
                         XYZ tddiem1 = new XYZ();
                         XYZ tddiem2 = new XYZ();
                         XYZ tddiem3 = new XYZ();
@@ -1783,8 +1777,7 @@ namespace Vidu5
                         double tdgoc = Util.FootToMm(origin.Z) + 50; //Cao do thanh duoi cung
                         double cdaibotridai = Util.FootToMm(cdainoi);//Tinh chieu dai bo tri toan bo thep
                         double kcdai = Util.FootToMm(KcDaiViTriNoi); //Khoang cac giua cac thep duoc set bao nhieu
-                        ThongSoChiTietThepDai dsthepdai = new ThongSoChiTietThepDai();
-                        dsthepdai = tsvecot.ThepDai.dsthepdai[i];
+                        ThongSoChiTietThepDai dsthepdai = tsvecot.ThepDai.dsthepdai[i];
                         VeDaiVuong(doc, ptcot, origin, bcot, hcot, lopbv,  Lcot,  cdainoi, barTypeCDai,  hookType,dsthepdai, normal, tdgoc,  cdaibotridai,  kcdai);
                         tdgoc = Util.FootToMm(origin.Z) + 50; //Cao do thanh duoi cung
                         cdaibotridai = Util.FootToMm(cdainoi);//Tinh chieu dai bo tri toan bo thep
@@ -1799,8 +1792,7 @@ namespace Vidu5
                         // 850-2750 and 2850-3550 above the base.
                         double cdaibotridai = tsvecot.ThepDai.ChieuCaoNoi-100;//Tinh chieu dai bo tri toan bo thep
                         double kcdai = Util.FootToMm(KcDaiViTriNoi); //Khoang cac giua cac thep duoc set bao nhieu
-                        ThongSoChiTietThepDai dsthepdai = new ThongSoChiTietThepDai();
-                        dsthepdai = tsvecot.ThepDai.dsthepdai[i];
+                        ThongSoChiTietThepDai dsthepdai = tsvecot.ThepDai.dsthepdai[i];
                         VeDaiVuong(doc, ptcot, origin, bcot, hcot, lopbv, Lcot, cdainoi, barTypeCDai, hookType, dsthepdai, normal, tdgoc, cdaibotridai, kcdai);
                         tdgoc = Util.FootToMm(origin.Z)+ tsvecot.ThepDai.ChieuCaoNoi + 50;
                         cdaibotridai = Util.FootToMm(Lcot)- 2 * tsvecot.ThepDai.ChieuCaoNoi-100;
@@ -1818,8 +1810,7 @@ namespace Vidu5
                         double tdgoc = Util.FootToMm(origin.Z) + 50; //Cao do thanh duoi cung
                         double cdaibotridai = Util.FootToMm(Lcot)-100;//Tinh chieu dai bo tri toan bo thep
                         double kcdai = Util.FootToMm(KcDaiViTriNoi); //Khoang cac giua cac thep duoc set bao nhieu
-                        ThongSoChiTietThepDai dsthepdai = new ThongSoChiTietThepDai();
-                        dsthepdai = tsvecot.ThepDai.dsthepdai[i];
+                        ThongSoChiTietThepDai dsthepdai = tsvecot.ThepDai.dsthepdai[i];
                         VeDaiVuong(doc, ptcot, origin, bcot, hcot, lopbv, Lcot, cdainoi, barTypeCDai, hookType, dsthepdai, normal, tdgoc, cdaibotridai, kcdai);
                     }
                 }
@@ -1834,8 +1825,7 @@ namespace Vidu5
                     if (tsvecot.ThepDai.dsthepdai[i].KieuThepDai == 0)//BO TRI THEP UON
                     {
                         //Chieu dai bo tri thép
-                        ThongSoChiTietThepDai dsthepdai = new ThongSoChiTietThepDai();
-                        dsthepdai = tsvecot.ThepDai.dsthepdai[i].BanSao();
+                        ThongSoChiTietThepDai dsthepdai = tsvecot.ThepDai.dsthepdai[i].BanSao();
                         double KhoangCachUon = 0;
                         DieuChinhToaDoThepCot(tsvecot, ref dsthepdai, dkmax, KhoangCachUon);
                         double tdgoc = Util.FootToMm(origin.Z) + 50; //Cao do thanh duoi cung
@@ -1846,8 +1836,7 @@ namespace Vidu5
                     if (tsvecot.ThepDai.dsthepdai[i].KieuThepDai == 1)//BO TRI THEP LAP
                     {
                         //Chieu dai bo tri thép
-                        ThongSoChiTietThepDai dsthepdai = new ThongSoChiTietThepDai();
-                        dsthepdai = tsvecot.ThepDai.dsthepdai[i].BanSao();
+                        ThongSoChiTietThepDai dsthepdai = tsvecot.ThepDai.dsthepdai[i].BanSao();
                         double KhoangCachUon = 0;
                         // KhoangCachUon is the hook bend diameter of the tie's type, in mm; it is
                         // 0 if no type has that name. Types created by CreateRebarBarTypes carry
@@ -1890,7 +1879,6 @@ namespace Vidu5
             XYZ min = bb.Min;
             Outline outline = new Outline(min, max);
             BoundingBoxIntersectsFilter filter = new BoundingBoxIntersectsFilter(outline);
-            FilteredElementCollector collectorD = new FilteredElementCollector(doc);
 
             FilteredElementCollector collector = new FilteredElementCollector(doc).WhereElementIsNotElementType()
             .OfCategory(BuiltInCategory.OST_StructuralColumns)

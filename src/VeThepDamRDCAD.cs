@@ -101,7 +101,7 @@ namespace Vidu5
             FilteredElementCollector collector
               = new FilteredElementCollector(doc);
             collector.OfClass(typeof(RebarHookType));
-            m_hookTypes = collector.Cast<RebarHookType>().ToList<RebarHookType>();
+            m_hookTypes = collector.Cast<RebarHookType>().ToList();
             return m_hookTypes.Count == 0 ? false : true;
         }
 
@@ -113,7 +113,7 @@ namespace Vidu5
             FilteredElementCollector collector
               = new FilteredElementCollector(doc);
             collector.OfClass(typeof(RebarBarType));
-            m_rebarTypes = collector.Cast<RebarBarType>().ToList<RebarBarType>();
+            m_rebarTypes = collector.Cast<RebarBarType>().ToList();
             return m_rebarTypes.Count == 0 ? false : true;
         }
 

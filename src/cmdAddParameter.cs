@@ -39,8 +39,7 @@ namespace Vidu5
         /// </summary>
         public static void laytm(string tmbd,ref string ddan)
         {
-            string[] tencac = null;
-            tencac = tmbd.Split('\\');
+            string[] tencac = tmbd.Split('\\');
             ddan = "";
             for (int i = 0; i < tencac.Length - 1; i++)
             {

@@ -400,14 +400,13 @@ namespace Vidu5
                 {
                     ThayDoiToaDo(list_xyz_start[3], list_xyz_end[3], ref DiemDau, ref DiemCuoi);
                 }
-                XYZ midwall2 = m_baseCurve2.Evaluate(0.5, true);
+                XYZ xyz_beam_mid = m_baseCurve2.Evaluate(0.5, true);
                 Autodesk.Revit.DB.View view = doc.ActiveView;
                 double Scaleview = view.Scale;
 
                 // The offset is 3.5 mm on paper times the view scale, in feet. At scale 100 this
-                // is 350 mm ≈ 1.148 ft. midwall2 is replaced by the result.
-                TinhToanToaDoViTriDatTextBeam(DiemDau, DiemCuoi, 3.5 * Scaleview * tileFootMM, ref midwall2);
-                XYZ xyz_beam_mid = midwall2;
+                // is 350 mm ≈ 1.148 ft. xyz_beam_mid is replaced by the result.
+                TinhToanToaDoViTriDatTextBeam(DiemDau, DiemCuoi, 3.5 * Scaleview * tileFootMM, ref xyz_beam_mid);
 
                 using Transaction transaction = new Transaction(doc);
                 transaction.Start("Create new tag");
