@@ -57,8 +57,8 @@ namespace Vidu5
             // several types share the name, the first one wins.
             double textsize = 2.5*tyle;
 
-            IList<Element> stringTypes = new FilteredElementCollector(doc).OfClass(typeof(DimensionType)).ToElements();
-            foreach (Element e in stringTypes)
+            IList<Element> dimensionTypes = new FilteredElementCollector(doc).OfClass(typeof(DimensionType)).ToElements();
+            foreach (Element e in dimensionTypes)
             {
                 DimensionType dt = e as DimensionType;
                 if (dt.Name == TenKieuChu)

@@ -579,14 +579,14 @@ namespace Vidu5
                 .Any(item => item.Name == TenLopBV);
             if (daCoLopBV)
                 return;
-            using (Transaction transation = new Transaction(doc))
+            using (Transaction transaction = new Transaction(doc))
             {
-                transation.Start("Tao lop BV: " + TenLopBV);
+                transaction.Start("Tao lop BV: " + TenLopBV);
 
                 // Create the cover type
                 RebarCoverType coverType = RebarCoverType.Create(doc, TenLopBV, Util.MmToFoot(ChieudayLopBV));
 
-                transation.Commit();
+                transaction.Commit();
             }
 
         }
@@ -612,9 +612,9 @@ namespace Vidu5
                     coverType = item as RebarCoverType;
                 }
             }
-            using (Transaction transation = new Transaction(doc))
+            using (Transaction transaction = new Transaction(doc))
             {
-                transation.Start("Gan lop bao ve");
+                transaction.Start("Gan lop bao ve");
                 if (!ele.LookupParameter("Rebar Cover - Top Face").IsReadOnly)
                 {
                     ele.LookupParameter("Rebar Cover - Top Face").Set(coverType.Id);
@@ -628,7 +628,7 @@ namespace Vidu5
                 {
                     ele.LookupParameter("Rebar Cover - Other Faces").Set(coverType.Id);
                 }
-                transation.Commit();
+                transaction.Commit();
             }
 
         }
@@ -949,7 +949,7 @@ namespace Vidu5
         /// </summary>
         static public void TimTenThanhViTriGoc(ThongSoDauVaoVeCot tsvecot,ref int SHthanh)
         {
-            double ToanDoMau=0;
+            double ToaDoMau=0;
             int dem = 0;
             for (int i = 0; i < tsvecot.ThepChu.dsthepChu.Count; i++)
             {
@@ -957,15 +957,15 @@ namespace Vidu5
                 {
                     if (dem==0)
                     {
-                        ToanDoMau = tsvecot.ThepChu.dsthepChu[i].CoordinateX;
+                        ToaDoMau = tsvecot.ThepChu.dsthepChu[i].CoordinateX;
                         SHthanh = tsvecot.ThepChu.dsthepChu[i].BarNumber;
                         dem++;
                     }
                     else
                     {
-                        if (ToanDoMau> tsvecot.ThepChu.dsthepChu[i].CoordinateX)
+                        if (ToaDoMau> tsvecot.ThepChu.dsthepChu[i].CoordinateX)
                         {
-                            ToanDoMau = tsvecot.ThepChu.dsthepChu[i].CoordinateX;
+                            ToaDoMau = tsvecot.ThepChu.dsthepChu[i].CoordinateX;
                             SHthanh = tsvecot.ThepChu.dsthepChu[i].BarNumber;
                         }
 
@@ -1889,17 +1889,17 @@ namespace Vidu5
 
             foreach (Element e in collector)
             {
-                FamilyInstance dam = e as FamilyInstance;
-                if (dam.Id!= ptcot.Id)
+                FamilyInstance cot = e as FamilyInstance;
+                if (cot.Id!= ptcot.Id)
                 {
-                    Parameter Level_Bottom = dam.get_Parameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM);
+                    Parameter Level_Bottom = cot.get_Parameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM);
                     ElementId levelBottomId = Level_Bottom.AsElementId();
                     Level BaseLevel = doc.GetElement(levelBottomId) as Level;
                     // A column counts as "above" when its base level name equals this column's top
                     // level name. If several match, the last one found wins.
                     if (BaseLevel.Name == TopLevel.Name)
                     {
-                        ptcotPhiaTren = dam;
+                        ptcotPhiaTren = cot;
                     }
                 }
 

@@ -1910,13 +1910,13 @@ namespace Vidu5
 
             // Takes the first shape whose name contains M_T1. getRebarShape returns null when none
             // matches.
-            RebarShape rebarstaddkanm = getRebarShape(doc, "M_T1");
+            RebarShape rebarShape = getRebarShape(doc, "M_T1");
 
 
 
 
             // The shape is set through the Shape parameter after the rebar exists.
-            rebardai.LookupParameter("Shape").Set(rebarstaddkanm.Id);
+            rebardai.LookupParameter("Shape").Set(rebarShape.Id);
             // Stirrups are spread over cdaibotridai with at most kcdai between them. Both values
             // are converted from mm.
             rebardai.GetShapeDrivenAccessor().SetLayoutAsMaximumSpacing(Util.MmToFoot(kcdai), Util.MmToFoot(cdaibotridai), true, true, true);

@@ -244,8 +244,8 @@ namespace Vidu5
                     List<FamilyInstance> m_FamilyInstanceList = new List<FamilyInstance>();
                     foreach (Element element in so_tham_chieu)
                     {
-                        FamilyInstance m_columnType = element as FamilyInstance;
-                        m_FamilyInstanceList.Add(m_columnType);
+                        FamilyInstance m_column = element as FamilyInstance;
+                        m_FamilyInstanceList.Add(m_column);
                     }
                     if (m_FamilyInstanceList.Count > 0)
                     {
@@ -265,16 +265,16 @@ namespace Vidu5
             // confirm that at least one such type exists.
             TagMode tagMode = TagMode.TM_ADDBY_CATEGORY;
             TagOrientation tagOrientation = TagOrientation.Horizontal;
-            foreach (FamilyInstance m_columnType in m_columnList)
+            foreach (FamilyInstance m_column in m_columnList)
             {
-                LocationPoint m_colum_Location = m_columnType.Location as LocationPoint;
+                LocationPoint m_colum_Location = m_column.Location as LocationPoint;
                 // A slanted column has a location curve instead; its tag goes at the curve's middle.
-                XYZ xyz_mid_column = m_colum_Location != null ? m_colum_Location.Point : (m_columnType.Location as LocationCurve).Curve.Evaluate(0.5, true);
+                XYZ xyz_mid_column = m_colum_Location != null ? m_colum_Location.Point : (m_column.Location as LocationCurve).Curve.Evaluate(0.5, true);
                 // Each tag gets its own transaction, so tags created before a failure stay
                 // committed; a failure rolls back its own.
                 using Transaction transaction = new Transaction(doc);
                 transaction.Start("Create new tag");
-                Reference re = new Reference(m_columnType);
+                Reference re = new Reference(m_column);
                 // Horizontal tag at the column's location point. TagColumn passes no leader.
                 IndependentTag itag = IndependentTag.Create(doc, doc.ActiveView.Id, re, leader, tagMode, tagOrientation, xyz_mid_column);
                 transaction.Commit();
