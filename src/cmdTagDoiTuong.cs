@@ -468,11 +468,11 @@ namespace Vidu5
                 {
                     Chieu = -1;
                 }
-                // Set before moving the elbow and head. The tag is created with a leader (true at
-                // 495) so that these two points can be set.
+                // Set before moving the elbow and head. The tag is created with a leader (the true
+                // passed to IndependentTag.Create) so that these two points can be set.
                 itag.LeaderEndCondition = LeaderEndCondition.Free;
                 // Fixed model offsets that do not depend on view scale. The elbow is 250 mm along
-                // ±X and 500 mm along +Y; the head (507) is 750 mm along ±X. 250 mm ≈ 0.820 ft.
+                // ±X and 500 mm along +Y; the head is 750 mm along ±X. 250 mm ≈ 0.820 ft.
                 XYZ diadiem = midwall + new XYZ(Chieu * 25 * 10 * tileFootMM, 50 * 10 * tileFootMM, 0);
                 itag.LeaderElbow = diadiem;
                 XYZ diadiem2 = midwall + new XYZ(Chieu * 75 * 10 * tileFootMM, 50 * 10 * tileFootMM, 0);
